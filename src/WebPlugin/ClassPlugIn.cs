@@ -291,9 +291,8 @@ namespace WebPlugIn
 												mstrSqlDelete = mstrSqlDelete +"; "+OutsideDrugCode[l];
 										}
 
-										// An empty list here means every code was found, yet the
-										// same not-found message is added.
-										if(mstrSqlDelete =="")
+										// Codes left in the list were not returned by the pharmacy.
+										if(mstrSqlDelete !="")
 											UserInformation = UserInformation + "指定药房没有此药品: "+mstrSqlName+"\r\n" ;
 
 										// A copy with all columns as strings lets detail lookups

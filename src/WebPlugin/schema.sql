@@ -28,3 +28,10 @@ DROP TABLE IF EXISTS CCOMS_NAVPAPER;
 CREATE TABLE CCOMS_NAVPAPER (OID VARCHAR(50), LOCATIONID VARCHAR(50), actflag INT);
 DROP TABLE IF EXISTS CCOMS_QUESTIONLABEL;
 CREATE TABLE CCOMS_QUESTIONLABEL (qoid VARCHAR(50), locationid VARCHAR(50), qlabel VARCHAR(255), actflag INT);
+
+-- A pharmacy's drugs and their pharmacological effects, as PrescribeChecking.xml reads them
+-- (ClassPlugIn.PrescribeChecking)
+DROP TABLE IF EXISTS 药房库存;
+CREATE TABLE 药房库存 (药房代码 VARCHAR(20), 药品代码 VARCHAR(50), 药品名称 VARCHAR(100), 作用代码 VARCHAR(50));
+DROP TABLE IF EXISTS 药理作用;
+CREATE TABLE 药理作用 (作用代码 VARCHAR(50), 作用名称 VARCHAR(100));
