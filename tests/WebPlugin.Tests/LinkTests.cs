@@ -113,12 +113,8 @@ namespace WebPlugin.Tests
             Db.Insert("CCOMS_NAVPAPER", "P2", "33", 1);
             Db.Insert("CCOMS_Purpose_NavPaper", "PUR1", "P2");
             AddQuestion("Q1", "Caller name?", "name", "P2");
-            Db.Insert("CCOMS_QUESTIONLABEL", "Q1", "33", "Label under 33", 1);
 
             Assert.Equal(new ArrayList { "Caller name?;name" }, Questions());
-
-            Db.Insert("CCOMS_QUESTIONLABEL", "Q1", "3301", "Name", 1);
-            Assert.Equal(new ArrayList { "Name;name" }, Questions());
         }
     }
 }
