@@ -149,9 +149,10 @@ namespace WebPlugin
             string strError = "";
 
             // One WDAccess is created on first use and reused for every later query of this
-            // control. The error text it reports is not passed on.
+            // control. A failed query throws with the error text it reports.
             if (dataAccess==null) dataAccess = new WDAccess();
             ds = dataAccess.ExecuteDataSet(SQLStr, ref strError);
+            if (ds == null) throw new Exception(strError);
             return ds;
         }
 
@@ -167,15 +168,20 @@ namespace WebPlugin
         public string GetLocationID(string AgentID)
         {
             // Agent to area code goes through the agent's group, then area code to location id.
-            // Only the first row of each result is used.
+            // Only the first row of each result is used, and a missing agent or area yields an
+            // empty string.
             string SQLStr = " select a.AgentID,b.areacode from TBL_AGENTGROUPINFO a, TBL_AreaGroupSkill b where " +
                             "a.groupid=b.groupid and a.agentid='" + SqlText(AgentID) + "'";
 
             DataSet ds = OpenSQL(SQLStr);
+            if (ds.Tables[0].Rows.Count <= 0)
+                return string.Empty;
             string areacode = ds.Tables[0].Rows[0]["areacode"].ToString();
 
             SQLStr = "select location_oid from v_export_domain where area_code = '" + SqlText(areacode) + "'";
             ds = OpenSQL(SQLStr);
+            if (ds.Tables[0].Rows.Count <= 0)
+                return string.Empty;
             return ds.Tables[0].Rows[0]["location_oid"].ToString();
 
         }
@@ -221,8 +227,10 @@ namespace WebPlugin
             DataSet ds;
 
             LocationID = GetLocationID(AgentID);
-            // LocationID must be at least 4 characters long, or Substring throws. For "12345678",
-            // questions are sought under "1234" first and only under "12" if none come back.
+            // An agent without a location gets no questions. Otherwise LocationID must be at least
+            // 4 characters long, or Substring throws. For "12345678", questions are sought under
+            // "1234" first and only under "12" if none come back.
+            if (LocationID == "") return arr;
             questSQL = GetQuestionSQL(LocationID.Substring(0, 4));    //从地市级开始查找问询项的定义
             ds = OpenSQL(questSQL);
             if (ds.Tables[0].Rows.Count <= 0)
@@ -252,9 +260,8 @@ namespace WebPlugin
              object ooo = null;
              object oooo = null;
              
-             // The address is lowercased before navigation, so any case-sensitive part reaches the
-             // server in lower case. The four optional Navigate arguments are passed as null.
-             WebBrowser.Navigate(StrURL.ToLower(), ref o, ref oo, ref ooo, ref oooo);
+             // The four optional Navigate arguments are passed as null.
+             WebBrowser.Navigate(StrURL, ref o, ref oo, ref ooo, ref oooo);
          }
 
 

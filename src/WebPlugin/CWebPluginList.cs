@@ -36,6 +36,7 @@ namespace WebPlugin
 
             if (dataAccess == null) dataAccess = new WDAccess();
             ds = dataAccess.ExecuteDataSet(SQLStr, ref strError);
+            if (ds == null) throw new Exception(strError);
             return ds;
         }
 

@@ -26,6 +26,8 @@ namespace WebPlugIn
 			OleDbCommand cmd=new OleDbCommand(sql,conn);
 			// sql is run as a stored procedure name, not as query text.
 			cmd.CommandType = System.Data.CommandType.StoredProcedure;
+			if(transaction!=null)
+				cmd.Transaction = transaction;
 			try
 			{
 				return cmd.ExecuteScalar();
@@ -43,7 +45,7 @@ namespace WebPlugIn
 			cmd.CommandType = System.Data.CommandType.StoredProcedure;
 
 			// Commands join the open transaction only when beginTransaction was called;
-			// endTransaction just drops the reference without commit or rollback.
+			// endTransaction commits it.
 			if(transaction!=null)
 				cmd.Transaction = transaction;
 			try
@@ -66,6 +68,8 @@ namespace WebPlugIn
 			OleDbCommand sqlCommand1 = new OleDbCommand();
 			sqlCommand1.Connection = conn;
 			sqlCommand1.CommandText = sql;			
+			if(transaction!=null)
+				sqlCommand1.Transaction = transaction;
 			da.SelectCommand=sqlCommand1;
 			DataTable tb=new DataTable();
 			try
@@ -82,20 +86,23 @@ namespace WebPlugIn
 		public string sql
 		{
 			set{
-				// Newlines become spaces and CR and tabs are removed, so multi-line SQL stays one
+				// Newlines and tabs become spaces and CR is removed, so multi-line SQL stays one
 				// statement.
 				fSql=value.Replace("\n"," ");
 				fSql=fSql.Replace("\r","");
-				fSql=fSql.Replace("\t","");
+				fSql=fSql.Replace("\t"," ");
 			} 
 			get{ return fSql;}
 		}		
 		public void beginTransaction()
 		{
+			if( conn.State==System.Data.ConnectionState.Closed )
+				conn.Open();
 			transaction=conn.BeginTransaction();
 		}
 		public void endTransaction()
 		{
+			transaction.Commit();
 			transaction=null;
 		}		
 		public void doSql()
@@ -126,11 +133,13 @@ namespace WebPlugIn
 		public String doSqlSingleResult()
 		{
 			DataTable dt0=getTable(sql);
-			// A custom errorMessage set beforehand is used once and then cleared.
+			// A custom errorMessage set beforehand is used once and then cleared, also when the
+			// check throws.
 			if(errorMessage=="")
 				errorMessage="无法从表"+dt0.TableName+"中获取"+dt0.Columns[0].ColumnName+"\nsql语句为：\n"+sql;
-			TToolsOther.checkTableNotNull( dt0, errorMessage );
+			string message=errorMessage;
 			clearErrorMessage();
+			TToolsOther.checkTableNotNull( dt0, message );
 			string s=dt0.Rows[0][0].ToString();
 			return s;
 		}

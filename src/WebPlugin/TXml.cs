@@ -35,8 +35,8 @@ namespace WebPlugIn
 		{
 			// The file is read in the system default code page, not by the encoding declared in
 			// the XML.
-			StreamReader sr=new StreamReader( xmlFn,Encoding.Default);
-			doc.Load(sr);
+			using(StreamReader sr=new StreamReader( xmlFn,Encoding.Default))
+				doc.Load(sr);
 		}
 	}
 }

@@ -38,8 +38,8 @@ namespace WebPlugin
                 // named after the day the logger was created.
                 if (!Directory.Exists(LogPath))
                     Directory.CreateDirectory(LogPath);
-                // Append mode lets restarts on the same day add to one file. The name is fixed at
-                // construction, so a long-running instance keeps writing to its first day's file.
+                // Append mode lets restarts on the same day add to one file. WriteLog opens the
+                // next day's file once the date has changed.
                 FileStream stream = new FileStream(LogPath + System.DateTime.Now.ToString("yyyyMMdd") + ".log", FileMode.Append);
                 xstl = new XmlStreamTraceListener(stream, "XML application tracing");
                 // The listener joins the process-wide Trace.Listeners. Every Trace output in the
@@ -63,6 +63,7 @@ namespace WebPlugin
         {
             // The struct is boxed when passed to Trace.WriteLine, so later changes to msg do not
             // alter an entry already handed over.
+            if (xstl != null && prevDate != DateTime.Today) { System.Diagnostics.Trace.Listeners.Remove(xstl); xstl.Dispose(); initLog(); }
             msg.ErrCode = ErrCode;
             msg.FunctionName = FunctionName;
             msg.Message = Message;
@@ -77,6 +78,7 @@ namespace WebPlugin
         /// <param name="Message">日志内容</param>
         public void WriteLog(string ErrCode, string FunctionName, string Message)
         {
+            if (xstl != null && prevDate != DateTime.Today) { System.Diagnostics.Trace.Listeners.Remove(xstl); xstl.Dispose(); initLog(); }
             msg.ErrCode = ErrCode;
             msg.FunctionName = FunctionName;
             msg.Message = Message;
@@ -334,16 +336,17 @@ namespace WebPlugin
         {
             try
             {
+                // Any object other than MessageStructure fails this cast before anything is
+                // written, and the catch below swallows the exception. Unlike the string overload,
+                // Category is left out here when null.
+                MessageStructure entry = (MessageStructure)message;
                 _writer.WriteStartElement("Message");
                 if (category != null)
                     _writer.WriteAttributeString("Category", category);
-                // Any object other than MessageStructure fails this cast, and the catch below
-                // swallows the exception. Unlike the string overload, Category is left out here
-                // when null.
-                _writer.WriteAttributeString("FuncName", ((MessageStructure)message).FunctionName);
-                _writer.WriteAttributeString("ErrCode", ((MessageStructure)message).ErrCode);
+                _writer.WriteAttributeString("FuncName", entry.FunctionName);
+                _writer.WriteAttributeString("ErrCode", entry.ErrCode);
                 _writer.WriteAttributeString("Time", DateTime.Now.ToString());
-                _writer.WriteString(((MessageStructure)message).Message);
+                _writer.WriteString(entry.Message);
                 _writer.WriteEndElement();
             }
             catch

@@ -31,20 +31,26 @@ namespace WebPlugin.Tests
         }
 
         [Fact]
-        public void StatementsInATransactionLastOnlyWhenCommitted()
+        public void ATransactionBegunOnAFreshConnectionLastsWhenItEnds()
         {
-            db.doSqlNonQuery("DELETE FROM 药理作用 WHERE 作用代码 = 'E3'");
-            db.beginTransaction();
-            db.doSqlNonQuery("INSERT INTO 药理作用 VALUES ('E3', '镇痛')");
-            db.transaction.Rollback();
-            db.endTransaction();
-            Assert.Equal("0", db.doSqlSingleResult("SELECT COUNT(*) FROM 药理作用 WHERE 作用代码 = 'E3'"));
+            TDbEx other = new TDbEx();
+            other.strConn = db.strConn;
+            other.init();
+            string count = "SELECT COUNT(*) FROM 药理作用 WHERE 作用代码 = 'E3'";
 
             db.beginTransaction();
             db.doSqlNonQuery("INSERT INTO 药理作用 VALUES ('E3', '镇痛')");
-            db.transaction.Commit();
+            Assert.Equal("1", db.doSqlSingleResult(count));
+            db.sql = "作用数";
+            Assert.Equal(2L, Convert.ToInt64(db.doScalar()));
+            Assert.Equal("0", other.doSqlSingleResult(count));
             db.endTransaction();
-            Assert.Equal("1", db.doSqlSingleResult("SELECT COUNT(*) FROM 药理作用 WHERE 作用代码 = 'E3'"));
+            Assert.Equal("1", other.doSqlSingleResult(count));
+
+            db.beginTransaction();
+            db.doSqlNonQuery("DELETE FROM 药理作用 WHERE 作用代码 = 'E3'");
+            db.transaction.Rollback();
+            Assert.Equal("1", other.doSqlSingleResult(count));
         }
 
         [Fact]

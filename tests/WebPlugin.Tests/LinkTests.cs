@@ -116,5 +116,15 @@ namespace WebPlugin.Tests
 
             Assert.Equal(new ArrayList { "Caller name?;name" }, Questions());
         }
+
+        [Fact]
+        public void GetQstListIsEmptyForAnAgentWithoutALocation()
+        {
+            Db.Clear("v_export_domain");
+            Assert.Empty(Questions());
+
+            Db.Clear("TBL_AGENTGROUPINFO");
+            Assert.Empty(Questions());
+        }
     }
 }
