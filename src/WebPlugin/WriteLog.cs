@@ -35,7 +35,7 @@ namespace WebPlugin
 
                 string LogPath = System.Windows.Forms.Application.StartupPath + "\\PlugIns\\" + ModelName + "\\log\\" + ModelName + "\\";
                 // For a name of Web, the file is StartupPath\PlugIns\Web\log\Web\yyyyMMdd.log,
-                // named after the day the logger was created.
+                // named after the day it is opened.
                 if (!Directory.Exists(LogPath))
                     Directory.CreateDirectory(LogPath);
                 // Append mode lets restarts on the same day add to one file. WriteLog opens the
@@ -61,9 +61,9 @@ namespace WebPlugin
         /// <param name="Message">日志内容</param>
         public void WriteLog(string ErrCode, string FunctionName, string Message, string category)
         {
+            if (xstl != null && prevDate != DateTime.Today) { System.Diagnostics.Trace.Listeners.Remove(xstl); xstl.Dispose(); initLog(); }
             // The struct is boxed when passed to Trace.WriteLine, so later changes to msg do not
             // alter an entry already handed over.
-            if (xstl != null && prevDate != DateTime.Today) { System.Diagnostics.Trace.Listeners.Remove(xstl); xstl.Dispose(); initLog(); }
             msg.ErrCode = ErrCode;
             msg.FunctionName = FunctionName;
             msg.Message = Message;
