@@ -255,13 +255,13 @@ namespace WebPlugin
 
          private void OpenUrl(String StrURL)
          {
-             object o = null;
-             object oo = null;
-             object ooo = null;
-             object oooo = null;
+             object flags = null;
+             object targetFrameName = null;
+             object postData = null;
+             object headers = null;
              
              // The four optional Navigate arguments are passed as null.
-             WebBrowser.Navigate(StrURL, ref o, ref oo, ref ooo, ref oooo);
+             WebBrowser.Navigate(StrURL, ref flags, ref targetFrameName, ref postData, ref headers);
          }
 
 
