@@ -265,7 +265,7 @@ namespace WebPlugIn
 
 										//如果药品没有找到，提示用户没有找到该药品
 										//先找出该HIS药品是否有物理代码
-										String[] OutsideDrugCode = strSqlLable.Split(new char[2] { ';', ';' });
+										String[] OutsideDrugCode = strSqlLable.Split(';');
 										// Each code found in the "药品代码" column is blanked; the
 										// ones left are codes the pharmacy did not return.
 										for(int k=0;k<OutsideDrugCode.Length;k++)
