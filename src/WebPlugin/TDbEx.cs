@@ -118,7 +118,7 @@ namespace WebPlugIn
 			String s;
 			try
 			{
-				s=getTable(sql0).Rows[0][0].ToString();;
+				s=getTable(sql0).Rows[0][0].ToString();
 			}
 			catch ( Exception e )
 			{
