@@ -53,6 +53,18 @@ namespace WebPlugin
             {}
         }
 
+        // Once the date has changed, the old day's listener is removed and closed and the new
+        // day's file is opened.
+        private void reopenOnNewDay()
+        {
+            if (xstl != null && prevDate != DateTime.Today)
+            {
+                System.Diagnostics.Trace.Listeners.Remove(xstl);
+                xstl.Dispose();
+                initLog();
+            }
+        }
+
         /// <summary>
         /// 写日志
         /// </summary>
@@ -61,7 +73,7 @@ namespace WebPlugin
         /// <param name="Message">日志内容</param>
         public void WriteLog(string ErrCode, string FunctionName, string Message, string category)
         {
-            if (xstl != null && prevDate != DateTime.Today) { System.Diagnostics.Trace.Listeners.Remove(xstl); xstl.Dispose(); initLog(); }
+            reopenOnNewDay();
             // The struct is boxed when passed to Trace.WriteLine, so later changes to msg do not
             // alter an entry already handed over.
             msg.ErrCode = ErrCode;
@@ -78,7 +90,7 @@ namespace WebPlugin
         /// <param name="Message">日志内容</param>
         public void WriteLog(string ErrCode, string FunctionName, string Message)
         {
-            if (xstl != null && prevDate != DateTime.Today) { System.Diagnostics.Trace.Listeners.Remove(xstl); xstl.Dispose(); initLog(); }
+            reopenOnNewDay();
             msg.ErrCode = ErrCode;
             msg.FunctionName = FunctionName;
             msg.Message = Message;
